@@ -108,7 +108,7 @@ namespace Game
 
 		public override void ResetGame()
 		{
-			sessionStatisticsManager.ResetStatistics(unlockSession: true);
+			sessionStatisticsManager.ResetStatistics(resetScore: true);
 		}
 
 		protected override void AddExtraLife()

@@ -352,7 +352,7 @@ namespace Game
                 VehiclePoolManager.ApplyOutsideOfNormalGameRulesToSpawnedVehicles();
             }
             
-            GameHud.Display(false, isFullscreenUiDisplaying: false);
+            GameHud.Display(false, instant: false);
             MiniGameStatistics.AllowUpdateScore(false);
             
             if (gameState == GameState.CrashedVehicle)

@@ -73,7 +73,7 @@ public class MiniGameSessionStatisticsManager : Manager
     /// With resetScore false, score and bonus carry over while the per-session counts and crash
     /// lists are cleared; the current bonus is broadcast either way.
     /// </summary>
-    public void ResetStatistics(bool resetScore)
+    public void ResetStatistics(bool resetScore = false)
     {
         _crashedVehicleObjectIds = new List<int>();
         this._crashedVehicleIds = new List<string>();

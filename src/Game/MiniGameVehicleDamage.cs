@@ -288,7 +288,7 @@ namespace Game
 
                 Trigger(new NotificationVehicleDamage(this, totalForceOfImpanctPostion));
 
-                if (crashVfx != VehicleVfxManager.GameVfxType.None)
+                if (crashVfx != VehicleVfxManager.GameVfxType.Nothing)
                 {
                     foreach(Transform node in crashEffectsNodes)
                     {

@@ -64,9 +64,8 @@ namespace Game
             if (clipInfo.CanCreateInstanceAtThisMoment)
             {
                 var properties = GetAudioClipProperties(sound);
-                // The returned handle is not recorded, so the clip info's timestamp never advances
-                // here.
-                AudioManager.PlayCachedClip(properties.clipName, delay);
+                // The handle is recorded, which also starts this type's next delay window.
+                clipInfo.AddAudioSourceHandle(AudioManager.PlayCachedClip(properties.clipName, delay));
             }
         }
 

@@ -43,6 +43,8 @@ namespace Game
         /// </summary>
         private bool checkCollisionShouldEndDrive = true;
 
+        private int latestTrafficLightGoWave;
+
         public VehicleModelMiniGame VehicleModel
         {
             get
@@ -146,6 +148,17 @@ namespace Game
             DriveMiniGame.StartedToBrakeEvent += StartedToBrakeListener;
         }
 
+        public override void OnInitialise(GameplayManager ownerManager)
+        {
+            base.OnInitialise(ownerManager);
+            Listen<NotificationTrafficLightGreen>(TrafficLightGreenListener);
+        }
+
+        private void TrafficLightGreenListener(NotificationTrafficLightGreen notification)
+        {
+            latestTrafficLightGoWave = notification.totalTimesSetToGreen;
+        }
+
         public void IgnoreVehicleInFront()
         {
             ignoreVehicleInFront = true;
@@ -161,7 +174,7 @@ namespace Game
             // Cars heavier than 30 mass units play the pickup engine sound on acceleration;
             // lighter ones play the plain engine sound.
             MiniGameSceneSoundEnums.MiniGameSceneSoundType soundType = vehicleRigidbody.mass > 30.0f ? 
-                MiniGameSceneSoundEnums.MiniGameSceneSoundType.VehicleEnginePickup : MiniGameSceneSoundEnums.MiniGameSceneSoundType.VehicleEngine;
+                MiniGameSceneSoundEnums.MiniGameSceneSoundType.AccelerationHeavy : MiniGameSceneSoundEnums.MiniGameSceneSoundType.AccelerationGeneric;
             Trigger(new NotificationPlayMiniGameSceneSound(soundType, null, 0.0f));
         }
 
@@ -197,6 +210,12 @@ namespace Game
         public override void Update()
         {
             base.Update();
+
+            // The wave is taken until the car passes its light, so it keeps the green phase it left on.
+            if (!DriveMiniGame.HasPassedTrafficLight)
+            {
+                TrafficLightGoWave = latestTrafficLightGoWave;
+            }
 
             // Drops the link to the car in front every frame while ignoring is on, because the
             // drive may pick up a new one.

@@ -93,6 +93,7 @@ namespace Game
         public void Setup(Vehicle vehicle, bool useLowDetail)
         {
             this.vehicle = vehicle;
+            vehicleVfxManager = vehicle.Manager.Initialiser.GetManager<VehicleVfxManager>();
             // Subscribes with +=, so calling Setup again on the same model would duplicate the
             // listeners.
             this.vehicle.Drive.StartedToAccelerateEvent += VehicleStartedAcceleratingListener;
