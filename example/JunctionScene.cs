@@ -87,7 +87,7 @@ namespace Example
         private void BuildLights(Transform root)
         {
             PlayerLight = Light(root, "PlayerLight", true, new Vector3(6, 0, -6), new Vector3(0, 0, -6));
-            CrossingLight = Light(root, "CrossingLight", false, new Vector3(-8, 0, 6), new Vector3(-8, 0, 0));
+            CrossingLight = Light(root, "CrossingLight", false, new Vector3(-6, 0, 6), new Vector3(-6, 0, 0));
             Prefabs.Create("TrafficLightControl", root).AddComponent<GameTrafficLightControl>()
                 .Set("userControlledTrafficLight", PlayerLight)
                 .Set("crossingLaneTrafficLight", CrossingLight);
@@ -211,11 +211,11 @@ namespace Example
             parked.AddComponent<Rigidbody>().mass = 20;
             ParkedCar = parked.AddComponent<MiniGameParkedVehicleDamage>();
 
-            GameObject station = Prefabs.Create("PetrolStation", root, 14, 0, 6);
+            GameObject station = Prefabs.Create("PetrolStation", root, 25, 0, 6);
             Pumps = new PetrolStationDamageComponent[3];
             for (int i = 0; i < Pumps.Length; i++)
             {
-                GameObject pump = Prefabs.Create("Pump" + i, station.transform, -3 + 3 * i, 0, 0);
+                GameObject pump = Prefabs.Create("Pump" + i, station.transform, -10 + 10 * i, 0, 0);
                 BoxCollider box = pump.AddComponent<BoxCollider>();
                 box.size = new Vector3(1, 2, 1);
                 box.center = new Vector3(0, 1, 0);

@@ -30,7 +30,7 @@ namespace Example
             GameManager = Initialiser.AcquireManager<GameManager>();
             Prefabs.Register(Initialiser.GetManager<DataManager>());
             GameManager.OpenScene();
-            RunFrame();
+            Wait(0.2f);
         }
 
         public GameplayManager Gameplay
@@ -118,6 +118,16 @@ namespace Example
         }
 
         /// <summary>
+        /// The clips the speaker played since the last call.
+        /// </summary>
+        public string[] TakeClipsHeard()
+        {
+            string[] clips = clipsHeard.ToArray();
+            clipsHeard.Clear();
+            return clips;
+        }
+
+        /// <summary>
         /// One line of what the screen and speaker show, then the clips heard are forgotten.
         /// </summary>
         public string Status()
@@ -142,10 +152,9 @@ namespace Example
                 Scene.PlayerLight.InGoState ? "GO" : "STOP", Scene.CrossingLight.InGoState ? "GO" : "STOP",
                 playerCars, crossingCars,
                 Scene.LaneFullTimerUi.activeSelf ? string.Format(CultureInfo.InvariantCulture, "shown {0:0}%", Scene.LaneFullFill.fillAmount * 100) : "hidden",
-                CameraPose, Shown(Scene.Logo.activeInHierarchy && Scene.LogoImage.color.a > 0), string.Join(",", clipsHeard));
+                CameraPose, Shown(Scene.Logo.activeInHierarchy && Scene.LogoImage.color.a > 0), string.Join(",", TakeClipsHeard()));
             if (GameManager.IsContinueScreenShowing)
                 line += " continue=\"" + GameManager.ContinueScreenText.Replace("\n", "\\n") + "\"";
-            clipsHeard.Clear();
             return line;
         }
 

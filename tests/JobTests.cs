@@ -1,0 +1,288 @@
+using System.Collections.Generic;
+using System.Linq;
+using Example;
+using Game;
+using NeonPlay;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// One test a job, driven through the game as the start joins it.
+    /// </summary>
+    public class JobTests
+    {
+        // The player's stop line, z = -6 on lanes from z = -40 to z = 40.
+        private const float StopLine = 34f / 80f;
+
+        [Fact]
+        public void Start_caches_the_cars_and_play_starts_a_round_with_traffic()
+        {
+            Session session = World.Start();
+            Assert.Equal(Template.TemplateGameManager.FlowState.Title, session.GameManager.State);
+            Assert.Equal(200, session.Vehicles.Count());
+
+            Assert.True(session.Play());
+            Assert.False(session.Scene.PlayerLight.InGoState);
+            Assert.True(session.Scene.CrossingLight.InGoState);
+            Assert.True(session.Scene.Hud.alpha < 0.5f);
+
+            session.Wait(4);
+            Assert.True(session.Scene.Hud.alpha > 0.99f);
+            Assert.Equal(3, session.Cars(true).Select(v => v.LaneId).Distinct().Count());
+            Assert.NotEmpty(session.Cars(false));
+        }
+
+        [Fact]
+        public void Traffic_queues_at_the_red_light_behind_the_car_ahead_and_leaves_on_green()
+        {
+            Session session = World.StartQuietRound();
+            session.Wait(14);
+
+            var fronts = new List<VehicleMiniGame>();
+            for (int laneId = 0; laneId < 3; laneId++)
+            {
+                List<VehicleMiniGame> queue = session.Lane(laneId);
+                Assert.True(queue.Count >= 2);
+                Assert.Equal(0f, queue[0].Drive.CurrentSpeed);
+                Assert.InRange(queue[0].DriveMiniGame.VehicleFrontPosition, StopLine - 0.05f, StopLine + 0.0001f);
+                for (int i = 1; i < queue.Count; i++)
+                {
+                    Assert.True(queue[i].DriveMiniGame.VehicleFrontPosition <= queue[i - 1].DriveMiniGame.VehicleRearPosition - 1.5f / 80f + 0.0001f);
+                }
+                fronts.Add(queue[0]);
+            }
+
+            session.Tap();
+            session.Wait(1);
+            Assert.All(fronts, front => Assert.True(front.Drive.CurrentSpeed > 0));
+            Assert.True(session.WaitUntil(() => fronts.All(front => !front.IsVehicleActive), 15));
+        }
+
+        [Fact]
+        public void Tap_toggles_the_player_light_counts_greens_and_cancels_the_lane_full_timer()
+        {
+            Session session = World.Start();
+            session.Tap();
+            Assert.False(session.Scene.PlayerLight.InGoState);
+
+            var greens = session.Record<NotificationTrafficLightGreen>();
+            session.Play();
+            session.Tap();
+            Assert.True(session.Scene.PlayerLight.InGoState);
+            session.Tap();
+            Assert.False(session.Scene.PlayerLight.InGoState);
+
+            session.Trigger(new NotificationLaneFull());
+            session.RunFrame();
+            Assert.True(session.Scene.LaneFullTimerUi.activeSelf);
+            session.Tap();
+            Assert.True(session.Scene.PlayerLight.InGoState);
+            Assert.False(session.Scene.LaneFullTimerUi.activeSelf);
+            Assert.Equal(new[] { 1, 2 }, greens.Select(n => n.totalTimesSetToGreen));
+
+            // A full lane does not start the timer while the light is on go.
+            session.Trigger(new NotificationLaneFull());
+            session.RunFrame();
+            Assert.False(session.Scene.LaneFullTimerUi.activeSelf);
+        }
+
+        [Fact]
+        public void A_player_car_passing_the_junction_scores_its_value_plus_the_bonus_and_the_hud_counts_up()
+        {
+            Session session = World.StartQuietRound();
+            session.Wait(10);
+            var scores = new List<int>();
+            var passes = session.Record<NotificationVehiclePassedJunction>(n => scores.Add(session.Statistics.Score));
+            session.Tap();
+
+            Assert.True(session.WaitUntil(() => passes.Count > 0, 10));
+            Assert.True(passes[0].Vehicle.HasBeenStationary);
+            Assert.Equal(10 + 10, scores[0]);
+            session.RunFrame();
+            Assert.InRange(int.Parse(session.Scene.ScoreText.text), 1, session.Statistics.Score - 1);
+            Assert.True(session.WaitUntil(() => session.Scene.ScoreText.text == session.Statistics.Score.ToString(), 3));
+        }
+
+        [Fact]
+        public void A_car_that_never_stops_raises_the_bonus_and_an_icon_flies_to_the_hud()
+        {
+            Session session = World.StartQuietRound();
+            session.Tap();
+            var scores = new List<int>();
+            var bonuses = session.Record<NotificationBonusIncremented>();
+            var passes = session.Record<NotificationVehiclePassedJunction>(n => scores.Add(session.Statistics.Score));
+
+            Assert.True(session.WaitUntil(() => passes.Count > 0, 10));
+            Assert.False(passes[0].Vehicle.HasBeenStationary);
+            // The non-stop bonus score, then the car's value plus the bonus already raised to 11.
+            Assert.Equal(5 + 10 + 11, scores[0]);
+            Assert.Equal(11, bonuses[0].CurrentBonusValue);
+            Assert.Equal(passes[0].Vehicle.LaneId, bonuses[0].LaneId);
+            Assert.Contains(session.Scene.BonusIcons, icon => icon.IsActive);
+            Assert.Equal("= 10", session.Scene.BonusText.text);
+
+            Assert.True(session.WaitUntil(() => session.Scene.BonusText.text == "= 11", 3));
+            session.RunFrame();
+            Assert.True(session.Scene.BonusPulse.localScale.x > 1f);
+        }
+
+        [Fact]
+        public void A_near_miss_with_crossing_traffic_pays_its_bonus_but_cars_side_by_side_do_not()
+        {
+            Session session = World.Start();
+            session.Play();
+            // Cross traffic waits at its own line beside lane 0 while the player's cars go.
+            session.Gameplay.GameTrafficLightControl.SetBothSetsOfLightsToGo(false);
+            Assert.True(session.WaitUntil(() => session.Cars(false).Any(v => v.Drive.CurrentSpeed == 0), 15));
+            session.Wait(4);
+
+            var nearMisses = session.Record<NotificationMiniGameBonusCompleted>().Where(n => n.BonusType == GameplayManager.BonusType.NearMiss);
+            var closePasses = new Dictionary<int, bool>();
+            session.Record<NotificationVehiclePassedJunction>(n => closePasses[n.Vehicle.LaneId] = n.Vehicle.VehicleModel.HasComeCloseToOtherVehicle);
+            session.Tap();
+            session.Wait(4);
+
+            Assert.True(closePasses[0]);
+            Assert.False(closePasses[1]);
+            Assert.False(closePasses[2]);
+            Assert.NotEmpty(nearMisses);
+        }
+
+        [Fact]
+        public void Rush_hour_pays_once_per_green_phase_when_every_lane_passes_three_cars()
+        {
+            Session session = World.StartQuietRound();
+            var rushHours = session.Record<NotificationMiniGameBonusCompleted>().Where(n => n.BonusType == GameplayManager.BonusType.RushHour);
+            var passes = session.Record<NotificationVehiclePassedJunction>();
+
+            for (int phase = 1; phase <= 2; phase++)
+            {
+                session.Wait(14);
+                Assert.All(new[] { 0, 1, 2 }, laneId => Assert.True(session.Lane(laneId).Count >= 3));
+                passes.Clear();
+                session.Tap();
+                Assert.True(session.WaitUntil(() => passes.Count >= 12, 20));
+                Assert.Equal(phase, rushHours.Count());
+                session.Tap();
+            }
+        }
+
+        [Fact]
+        public void A_full_lane_on_red_shows_the_timer_with_horns_and_ends_the_round_as_a_jam()
+        {
+            Session session = World.StartQuietRound();
+            Assert.True(session.WaitUntil(() => session.Scene.LaneFullTimerUi.activeSelf, 60));
+            session.TakeClipsHeard();
+            session.Wait(4.5f);
+            Assert.Equal(GameplayManager.GameState.PlayingGame, session.Gameplay.State);
+            Assert.InRange(session.Scene.LaneFullFill.fillAmount, 0.85f, 0.95f);
+            Assert.Contains(session.TakeClipsHeard(), clip => clip.StartsWith("horn"));
+
+            session.Wait(0.6f);
+            Assert.Equal(GameplayManager.GameState.TrafficJam, session.Gameplay.State);
+            var carsAtJam = session.Vehicles.Where(v => v.IsVehicleActive).ToList();
+            session.Wait(5);
+            Assert.Equal(carsAtJam, session.Vehicles.Where(v => v.IsVehicleActive).ToList());
+            Assert.Equal("TrafficJam", session.CameraPose);
+            Assert.True(session.GameManager.IsContinueScreenShowing);
+        }
+
+        [Fact]
+        public void A_crash_ends_the_round_and_the_continue_screen_shows_the_bonus_a_second_later()
+        {
+            Session session = World.StartQuietRound();
+            session.Tap();
+            // A minute in, the spawn gaps have shrunk to their least, so lanes spawn often.
+            session.Wait(60);
+            session.StallVanInJunction();
+            var passes = session.Record<NotificationVehiclePassedJunction>();
+            var ended = session.Record<NotificationGamePlayEnded>();
+
+            Assert.True(session.WaitUntil(() => session.Gameplay.State == GameplayManager.GameState.CrashedVehicle, 5));
+            Assert.False(session.Scene.PlayerLight.InGoState);
+            session.Tap();
+            Assert.False(session.Scene.PlayerLight.InGoState);
+            // Only the first collision ends the round.
+            session.Trigger(new NotificationVehicleCollision(session.Vehicles.Last()));
+            Assert.Single(ended);
+
+            var seen = new HashSet<VehicleMiniGame>(session.Vehicles.Where(v => v.IsVehicleActive));
+            int passesAtCrash = passes.Count;
+            session.Wait(0.9f);
+            Assert.False(session.GameManager.IsContinueScreenShowing);
+            session.Wait(0.2f);
+            Assert.True(session.GameManager.IsContinueScreenShowing);
+            Assert.Equal("\n" + session.Statistics.BonusTotal + "x\n", session.GameManager.ContinueScreenText);
+
+            session.Wait(1);
+            Assert.Contains(session.Vehicles, v => v.IsVehicleActive && !seen.Contains(v));
+            seen.UnionWith(session.Vehicles.Where(v => v.IsVehicleActive));
+            session.Wait(5);
+            Assert.DoesNotContain(session.Vehicles, v => v.IsVehicleActive && !seen.Contains(v));
+            // Cars now ignore the rules: those crossing the junction no longer score.
+            Assert.Equal(passesAtCrash, passes.Count);
+            Assert.Equal("Crash", session.CameraPose);
+        }
+
+        [Fact]
+        public void Continue_keeps_score_and_bonus_and_prepopulates_the_lanes_while_play_starts_from_zero()
+        {
+            Session session = World.StartQuietRound();
+            session.Tap();
+            session.Wait(6);
+            int score = session.Statistics.Score;
+            int bonus = session.Statistics.BonusTotal;
+            Assert.True(score > 0 && bonus > 10);
+            session.EndRound();
+
+            Assert.True(session.GameManager.Continue());
+            Assert.Equal(score, session.Statistics.Score);
+            Assert.Equal(bonus, session.Statistics.BonusTotal);
+            Assert.Equal(9, session.Cars(true).Count);
+            Assert.Single(session.Cars(false));
+            session.RunFrame();
+            Assert.Equal("= " + bonus, session.Scene.BonusText.text);
+
+            session.EndRound();
+            Assert.True(session.Play());
+            Assert.Equal(0, session.Statistics.Score);
+            Assert.Equal(10, session.Statistics.BonusTotal);
+            Assert.Equal("= 10", session.Scene.BonusText.text);
+            Assert.Equal("0", session.Scene.ScoreText.text);
+        }
+
+        [Fact]
+        public void Damage_smokes_at_a_third_burns_from_two_thirds_and_explodes_while_impacts_spark_and_splat()
+        {
+            Session session = World.Start();
+            session.Play();
+            MiniGameParkedVehicleDamage parked = session.Scene.ParkedCar;
+            var explosions = session.Record<NotificationExplosion>();
+
+            parked.ReceivedExternalForceDamage(25);
+            ParticleSystem smoke = parked.Find<ParticleSystem>("SmokeSmall");
+            Assert.True(smoke.IsAlive());
+            parked.ReceivedExternalForceDamage(25);
+            Assert.False(smoke.IsAlive());
+            Assert.True(parked.Find<ParticleSystem>("SmokeAndFireSmall").IsAlive());
+
+            session.Wait(1);
+            Assert.InRange(parked.CurrentDamage, 54f, 56f);
+            Assert.True(session.WaitUntil(() => explosions.Count > 0, 5));
+            Assert.Equal("Small", explosions[0].ExplosionId);
+
+            session.Scene.CrossingRoad.EnableSpawnVehicles(false);
+            session.Wait(8);
+            session.Tap();
+            session.Wait(2.5f);
+            VehicleMiniGame van = session.StallVanInJunction();
+            Assert.True(session.WaitUntil(() => van.VehicleDamage.CurrentDamage > 0, 5));
+            Assert.NotNull(van.Find<ParticleSystem>("Sparks"));
+            // The milk splat stays where it landed instead of following the van.
+            Assert.Contains(session.Initialiser.GetManager<VehicleVfxManager>().GetComponentsInChildren<ParticleSystem>(),
+                splat => splat.name.StartsWith("MilkSplat") && (splat.transform.position - van.VehicleModel.crashEffectsNodes[0].position).magnitude < 0.01f);
+        }
+    }
+}
