@@ -284,5 +284,213 @@ namespace Tests
             Assert.Contains(session.Initialiser.GetManager<VehicleVfxManager>().GetComponentsInChildren<ParticleSystem>(),
                 splat => splat.name.StartsWith("MilkSplat") && (splat.transform.position - van.VehicleModel.crashEffectsNodes[0].position).magnitude < 0.01f);
         }
-    }
+    
+        [Fact]
+        public void Explosions_push_and_damage_by_distance_and_petrol_pumps_go_off_one_after_another()
+        {
+            Session session = World.Start();
+            session.Play();
+            session.Wait(1);
+            MiniGameParkedVehicleDamage parked = session.Scene.ParkedCar;
+            PetrolStationDamageComponent[] pumps = session.Scene.Pumps;
+            var explosionTimes = new List<float>();
+            session.Record<NotificationExplosion>(n => explosionTimes.Add(Time.time));
+            session.TakeClipsHeard();
+
+            // Large: radius 12, force 25; the parked car is 3 away and the pumps out of reach.
+            session.Trigger(new NotificationExplosion("Large", parked.transform.position + new Vector3(3, 0, 0)));
+            Assert.Equal((1 - 3f / 12f) * 25f, parked.CurrentDamage, 3);
+            Assert.True(parked.GetComponent<Rigidbody>().velocity.magnitude > 0);
+            Assert.All(pumps, pump => Assert.Equal(0f, pump.CurrentDamage));
+            Assert.NotNull(session.Initialiser.GetManager<MiniGameVfxManager>().GetComponentsInChildren<ParticleSystem>()
+                .FirstOrDefault(p => p.name.StartsWith("ExplosionLarge")));
+            session.RunFrame();
+            Assert.Contains("explosion_large", session.TakeClipsHeard());
+
+            // Small, next to the first pump only: it blows, then the others follow it.
+            explosionTimes.Clear();
+            session.Trigger(new NotificationExplosion("Small", pumps[0].transform.position + new Vector3(0, 0, 2)));
+            Assert.NotNull(pumps[0].Find<ParticleSystem>("SmokeAndFireMedium"));
+            Assert.Equal(2, explosionTimes.Count);
+            Assert.Equal(0f, pumps[2].CurrentDamage);
+            session.Wait(1);
+            Assert.Equal(4, explosionTimes.Count);
+            Assert.All(explosionTimes.Skip(2), time => Assert.InRange(time - explosionTimes[0], 0.19f, 0.61f));
+
+            session.EndRound();
+            Assert.True(session.Continue());
+            Assert.Equal(0f, parked.CurrentDamage);
+            Assert.Equal(new Vector3(9, 0, -9), parked.transform.position);
+        }
+
+        [Fact]
+        public void A_loose_part_flies_off_on_the_first_damage_and_is_back_after_a_reset()
+        {
+            Session session = World.StartQuietRound();
+            var truck = (VehicleMiniGame)session.Gameplay.VehiclePoolManager.GetVehicle("truck");
+            session.Scene.PlayerRoad.LaneControllers[0].SpawnVehicle(truck, 1.5f);
+            session.Wait(1);
+            Rigidbody ladder = truck.Find<Rigidbody>("LooseLadder");
+            Transform model = ladder.transform.parent;
+            Assert.True(ladder.isKinematic);
+
+            truck.VehicleDamage.ReceivedExternalForceDamage(10);
+            Assert.Null(ladder.transform.parent);
+            Assert.False(ladder.isKinematic);
+
+            session.EndRound();
+            session.Play();
+            Assert.Equal(model, ladder.transform.parent);
+            Assert.True(ladder.isKinematic);
+        }
+
+        [Fact]
+        public void Sounds_play_on_their_notifications_each_type_throttled_and_limited_to_its_cached_copies()
+        {
+            Session session = World.Start();
+            session.Play();
+            session.Wait(1);
+            session.TakeClipsHeard();
+            var horn = new NotificationPlayMiniGameSceneSound(MiniGameSceneSoundEnums.MiniGameSceneSoundType.VehicleHorn);
+
+            // Horns: at least 0.3 s apart.
+            session.Trigger(horn);
+            session.Wait(0.2f);
+            session.Trigger(horn);
+            session.Wait(0.2f);
+            session.Trigger(horn);
+            session.RunFrame();
+            Assert.Equal(2, session.TakeClipsHeard().Count(clip => clip.StartsWith("horn")));
+
+            // The skid has one cached copy, still playing when its 0.5 s throttle has passed.
+            var skid = new NotificationPlayMiniGameSceneSound(MiniGameSceneSoundEnums.MiniGameSceneSoundType.VehicleSkid);
+            session.Trigger(skid);
+            session.Wait(0.55f);
+            session.Trigger(skid);
+            session.Wait(0.6f);
+            session.Trigger(skid);
+            session.RunFrame();
+            Assert.Equal(2, session.TakeClipsHeard().Count(clip => clip == "skid"));
+        }
+
+        [Fact]
+        public void Onboarding_holds_traffic_and_the_light_until_a_tap_after_two_seconds_on_the_first_session_only()
+        {
+            string prefs = World.NewPrefsFolder();
+            Session session = World.Start(firstSession: true, prefsFolder: prefs);
+            session.Play();
+            Assert.True(session.Scene.Onboarding.activeInHierarchy);
+            session.Wait(1);
+            session.Tap();
+            session.Wait(2);
+            Assert.True(session.Scene.Onboarding.activeInHierarchy);
+            Assert.False(session.Scene.PlayerLight.InGoState);
+            Assert.Empty(session.Cars(true));
+
+            session.Tap();
+            session.Tap();
+            Assert.False(session.Scene.PlayerLight.InGoState);
+            Assert.True(session.WaitUntil(() => !session.Scene.Onboarding.activeInHierarchy, 2));
+            Assert.True(session.WaitUntil(() => session.Cars(true).Count > 0, 3));
+            session.Tap();
+            Assert.True(session.Scene.PlayerLight.InGoState);
+            Assert.Equal(0, PlayerPrefs.GetInt("FirstSessionKey", 1));
+
+            session = World.Start(firstSession: true, prefsFolder: prefs);
+            session.Play();
+            session.Wait(1);
+            Assert.False(session.Scene.Onboarding.activeInHierarchy);
+            Assert.NotEmpty(session.Cars(true));
+        }
+
+        [Fact]
+        public void A_low_memory_android_device_gets_the_performance_boost()
+        {
+            Session session = World.Start(lowMemoryAndroid: true);
+            Assert.Equal(0.04f, Time.fixedDeltaTime);
+            Assert.Equal(0.1f, Time.maximumParticleDeltaTime);
+            Assert.Equal(3, Physics.defaultSolverIterations);
+            Assert.Equal(RuntimeConfiguration.BannerSetting.Disabled, RuntimeConfiguration.gameBannerSetting);
+            Assert.False(session.Scene.Trees.activeSelf);
+            Assert.True(session.Scene.FlatBackdrop.activeSelf);
+            VehicleMiniGame car = session.Vehicles.First();
+            Assert.False(car.Find<Renderer>("HighDetail").gameObject.activeSelf);
+            Assert.True(car.Find<Renderer>("LowDetail").gameObject.activeSelf);
+
+            session = World.Start();
+            Assert.Equal(RuntimeConfiguration.BannerSetting.Enabled, RuntimeConfiguration.gameBannerSetting);
+            Assert.True(session.Vehicles.First().Find<Renderer>("HighDetail").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void Statistics_count_passes_and_crashes_per_type_and_exploded_cars()
+        {
+            Session session = World.StartQuietRound();
+            session.Tap();
+            session.Wait(8);
+            MiniGameSessionStatisticsManager statistics = session.Statistics;
+            Assert.True(statistics.TotalVehiclesInPlayerLanePassed > 0);
+            Assert.Equal(statistics.TotalVehiclesInPlayerLanePassed, new[] { "compact", "van", "truck" }.Sum(statistics.GetTotalVehiclesOfTypePassed));
+
+            var collisions = session.Record<NotificationVehicleCollision>();
+            session.StallVanInJunction();
+            Assert.True(session.WaitUntil(() => collisions.Count > 0, 5));
+            VehicleMiniGame crashed = collisions[0].Vehicle;
+            Assert.Equal(new[] { crashed.VehicleId }, statistics.CrashedVehicleIds);
+            Assert.Equal(new[] { crashed.gameObject.GetInstanceID() }, statistics.CrashedVehicleObjectIds);
+            Assert.Equal(1, statistics.GetTotalVehiclesOfTypeCrashed(crashed.VehicleId));
+
+            session.Scene.ParkedCar.ReceivedExternalForceDamage(70);
+            Assert.Equal(1, statistics.VehiclesExploded);
+        }
+
+        [Fact]
+        public void Calls_for_the_wider_game_force_a_chosen_car_stop_the_player_road_and_swap_or_release_a_car()
+        {
+            Session session = World.StartQuietRound();
+            session.Wait(1);
+            List<GameLaneController> lanes = session.Scene.PlayerRoad.LaneControllers;
+            session.Scene.PlayerRoad.ForceRandomLaneToSpawnVehicle("truck");
+            var before = new HashSet<VehicleMiniGame>(session.Cars(true));
+            foreach (GameLaneController lane in lanes)
+            {
+                lane.SpawnVehicle("compact", 1.5f);
+            }
+            Assert.Equal(new[] { "compact", "compact", "truck" }, session.Cars(true).Where(v => !before.Contains(v)).Select(v => v.VehicleId).OrderBy(id => id));
+
+            session.Gameplay.RoadManager.DisablePlayerRoad();
+            before = new HashSet<VehicleMiniGame>(session.Cars(true));
+            session.Wait(8);
+            Assert.All(session.Cars(true), car => Assert.Contains(car, before));
+
+            VehicleMiniGame swapped = before.First();
+            CanvasGroup replacement = swapped.DestroyThisAndAddComponent<CanvasGroup>();
+            VehicleMiniGame released = before.Last();
+            session.Gameplay.VehiclePoolManager.UnregisterVehicle(released);
+            session.RunFrame();
+            Assert.Same(replacement, swapped.gameObject.GetComponent<CanvasGroup>());
+            Assert.Null(swapped.gameObject.GetComponent<VehicleMiniGame>());
+            Assert.Null(released.gameObject.GetComponent<VehicleMiniGame>());
+        }
+
+        [Fact]
+        public void Effect_helpers_keep_smoke_upright_remove_spent_particles_and_hide_the_logo_after_a_round()
+        {
+            Session session = World.Start();
+            Assert.NotNull(session.Scene.Steam);
+            session.Play();
+            MiniGameParkedVehicleDamage parked = session.Scene.ParkedCar;
+            parked.ReceivedExternalForceDamage(25);
+            parked.transform.forward = new Vector3(1, 0, 0);
+            session.RunFrame();
+            Assert.True((parked.Find<Transform>("SmokeSmall").forward - Vector3.up).magnitude < 0.001f);
+
+            session.Wait(3.5f);
+            Assert.True(session.Scene.Steam == null);
+
+            session.EndRound();
+            Assert.True(session.Scene.Logo.activeInHierarchy);
+            Assert.Equal(0f, session.Scene.LogoImage.color.a);
+        }
+}
 }
