@@ -66,16 +66,7 @@ namespace NeonPlay.AssetManagement
 
         private static LoadGroup AsGroup(IHandle handle)
         {
-            if (handle == null)
-            {
-                return null;
-            }
-            LoadGroup group = handle as LoadGroup;
-            if (group == null)
-            {
-                throw new ArgumentException("The handle was not made by an AssetManager.");
-            }
-            return group;
+            return (LoadGroup)handle;
         }
     }
 

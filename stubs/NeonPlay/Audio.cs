@@ -70,7 +70,7 @@ namespace NeonPlay.AudioManagement
         // Starts a free copy of the clip after the delay; null when the clip was never cached or every copy is busy.
         public AudioSourceHandle PlayCachedClip(string clipName, float delay)
         {
-            if (clipName == null || !cachedCopies.TryGetValue(clipName, out List<CachedAudioCopy> copies))
+            if (!cachedCopies.TryGetValue(clipName, out List<CachedAudioCopy> copies))
             {
                 return null;
             }

@@ -29,24 +29,12 @@ namespace NeonPlay.Linq
     {
         public static System.Collections.Generic.IEnumerable<TResult> Cast<TResult>(this System.Collections.IEnumerable source)
         {
-            if (source == null)
-            {
-                throw new ArgumentNullException(nameof(source));
-            }
-            return CastIterator<TResult>(source);
+            return System.Linq.Enumerable.Cast<TResult>(source);
         }
 
         public static NeonPlay.Collections.Generic.List<T> ToList<T>(this System.Collections.Generic.IEnumerable<T> source)
         {
             return new NeonPlay.Collections.Generic.List<T>(source);
-        }
-
-        private static System.Collections.Generic.IEnumerable<TResult> CastIterator<TResult>(System.Collections.IEnumerable source)
-        {
-            foreach (object item in source)
-            {
-                yield return (TResult)item;
-            }
         }
     }
 }

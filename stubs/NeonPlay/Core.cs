@@ -74,22 +74,14 @@ namespace NeonPlay
             where TManager : Manager
             where TBehaviour : ManagedBehaviour<TManager>
         {
-            TManager owner = this as TManager;
-            if (owner == null)
-            {
-                throw new InvalidOperationException(GetType().Name + " cannot manage a behaviour that expects a " + typeof(TManager).Name + ".");
-            }
+            TManager owner = (TManager)this;
             behaviour.Manager = owner;
             behaviour.OnInitialise(owner);
         }
 
         public void ReleaseManagedObject(UnityBehaviour managedObject)
         {
-            IManagedBehaviour behaviour = managedObject as IManagedBehaviour;
-            if (behaviour == null)
-            {
-                throw new ArgumentException(managedObject.GetType().Name + " is not a managed behaviour.");
-            }
+            IManagedBehaviour behaviour = (IManagedBehaviour)managedObject;
             Manager owner = behaviour.OwnerManager ?? this;
             owner.updatingBehaviours.Remove(behaviour);
             Initialiser.NotificationManager.StopAllListeners(behaviour);
@@ -132,7 +124,7 @@ namespace NeonPlay
 
         NeonPlay.Manager IManagedBehaviour.OwnerManager => Manager;
 
-        private NotificationManager Notifications => RequireManager().Initialiser.NotificationManager;
+        private NotificationManager Notifications => Manager.Initialiser.NotificationManager;
 
         public virtual void OnInitialise(TManager ownerManager)
         {
@@ -146,9 +138,9 @@ namespace NeonPlay
 
         public virtual UpdateState OnUpdate() => UpdateState.Updating;
 
-        protected void RegisterForUpdate(UpdateType updateType) => RequireManager().StartUpdating(this);
+        protected void RegisterForUpdate(UpdateType updateType) => Manager.StartUpdating(this);
 
-        protected void UnregisterForUpdate(UpdateType updateType) => RequireManager().StopUpdating(this);
+        protected void UnregisterForUpdate(UpdateType updateType) => Manager.StopUpdating(this);
 
         protected void Listen<T>(INotificationListener listener, Action<T> callback) where T : INotification
             => Notifications.Listen(listener, callback);
@@ -159,15 +151,6 @@ namespace NeonPlay
             => Notifications.StopListener<T>(listener);
 
         public void Trigger(INotification notification) => Notifications.Trigger(notification);
-
-        private TManager RequireManager()
-        {
-            if (Manager == null)
-            {
-                throw new InvalidOperationException(GetType().Name + " on '" + name + "' is not registered with a manager.");
-            }
-            return Manager;
-        }
     }
 
     public class Initialiser

@@ -30,11 +30,6 @@ namespace UnityEngine
 
         public bool isPlaying => playing && PlayerLoop.Clock < endTime;
 
-        public void Play()
-        {
-            PlayDelayed(0f);
-        }
-
         public void PlayDelayed(float delay)
         {
             if (clip is null)

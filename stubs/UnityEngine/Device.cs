@@ -10,33 +10,26 @@ namespace UnityEngine
     {
         private const float DefaultFixedDeltaTime = 0.02f;
         private const float DefaultMaximumParticleDeltaTime = 0.03f;
-        private static float fixedStep = DefaultFixedDeltaTime;
 
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float maximumParticleDeltaTime { get; set; } = DefaultMaximumParticleDeltaTime;
 
-        public static float fixedDeltaTime
-        {
-            get => fixedStep;
-            set => fixedStep = value > 0f ? value : throw new ArgumentOutOfRangeException(nameof(value), "The fixed step must be positive.");
-        }
+        public static float fixedDeltaTime { get; set; } = DefaultFixedDeltaTime;
 
         internal static void Reset()
         {
             time = 0f;
             deltaTime = 0f;
             frameCount = 0;
-            fixedStep = DefaultFixedDeltaTime;
+            fixedDeltaTime = DefaultFixedDeltaTime;
             maximumParticleDeltaTime = DefaultMaximumParticleDeltaTime;
         }
     }
 
     public enum RuntimePlatform
     {
-        OSXPlayer,
-        WindowsPlayer,
         Android,
         LinuxPlayer
     }
@@ -48,7 +41,7 @@ namespace UnityEngine
 
         public static bool isPlaying => true;
 
-        // This machine's platform unless UNITY_PLATFORM names another.
+        // A Linux player unless UNITY_PLATFORM names another.
         public static RuntimePlatform platform
         {
             get => platformValue ??= DefaultPlatform();
@@ -76,11 +69,7 @@ namespace UnityEngine
                     ? named
                     : throw new InvalidOperationException($"UNITY_PLATFORM '{setting}' is not one of: {string.Join(", ", Enum.GetNames<RuntimePlatform>())}.");
             }
-            if (OperatingSystem.IsWindows())
-            {
-                return RuntimePlatform.WindowsPlayer;
-            }
-            return OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+            return RuntimePlatform.LinuxPlayer;
         }
     }
 
@@ -169,7 +158,6 @@ namespace UnityEngine
         private static bool pressed;
         private static bool lifted;
 
-        public static bool GetMouseButton(int button) => button == 0 && held;
         public static bool GetMouseButtonDown(int button) => button == 0 && pressed;
         public static bool GetMouseButtonUp(int button) => button == 0 && lifted;
 

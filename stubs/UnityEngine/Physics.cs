@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         private const float Gravity = 9.81f;
         private const float GroundFriction = 6f;
-        private const float GroundSpinDamping = 4f;
 
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
@@ -54,7 +53,6 @@ namespace UnityEngine
         {
             Vector3 point = transform.position;
             Vector3 speed = velocity;
-            Vector3 spin = angularVelocity;
             if (point.y > 0f)
             {
                 speed.y -= Gravity * deltaTime;
@@ -71,19 +69,9 @@ namespace UnityEngine
                     speed.x *= scale;
                     speed.z *= scale;
                 }
-                spin *= MathF.Max(0f, 1f - GroundSpinDamping * deltaTime);
-                if (spin.sqrMagnitude < 1e-4f)
-                {
-                    spin = Vector3.zero;
-                }
-            }
-            if (spin.sqrMagnitude > 0f)
-            {
-                transform.rotation = Quaternion.AngleAxis(spin.magnitude * deltaTime * Mathf.Rad2Deg, spin) * transform.rotation;
             }
             transform.position = point;
             velocity = speed;
-            angularVelocity = spin;
         }
     }
 

@@ -30,10 +30,6 @@ namespace UnityEngine
         // pending destroys, then the pointer's down/up edges are cleared.
         public static void RunFrame(float deltaTime)
         {
-            if (deltaTime < 0f)
-            {
-                throw new ArgumentOutOfRangeException(nameof(deltaTime), "A frame cannot run backwards.");
-            }
             Time.frameCount++;
             StartPending();
 

@@ -55,19 +55,11 @@ namespace UnityEngine
         }
 
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Transform parent
         {
             get => parentTransform;
             set => SetParent(value, true);
-        }
-
-        public int childCount => childList.Count;
-
-        public Transform GetChild(int index)
-        {
-            return childList[index];
         }
 
         public bool IsChildOf(Transform parent)
