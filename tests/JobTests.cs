@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Example;
@@ -294,7 +295,7 @@ namespace Tests
             MiniGameParkedVehicleDamage parked = session.Scene.ParkedCar;
             PetrolStationDamageComponent[] pumps = session.Scene.Pumps;
             var explosionTimes = new List<float>();
-            session.Record<NotificationExplosion>(n => explosionTimes.Add(Time.time));
+            var explosions = session.Record<NotificationExplosion>(n => explosionTimes.Add(Time.time));
             session.TakeClipsHeard();
 
             // Large: radius 12, force 25; the parked car is 3 away and the pumps out of reach.
@@ -312,6 +313,8 @@ namespace Tests
             session.Trigger(new NotificationExplosion("Small", pumps[0].transform.position + new Vector3(0, 0, 2)));
             Assert.NotNull(pumps[0].Find<ParticleSystem>("SmokeAndFireMedium"));
             Assert.Equal(2, explosionTimes.Count);
+            Vector3 marker = pumps[0].Find<Transform>("ExplosionPoint").position;
+            Assert.Contains(explosions, n => n.ObjectTransform == pumps[0].transform && n.Position == marker);
             Assert.Equal(0f, pumps[2].CurrentDamage);
             session.Wait(1);
             Assert.Equal(4, explosionTimes.Count);
@@ -371,6 +374,14 @@ namespace Tests
             session.Trigger(skid);
             session.RunFrame();
             Assert.Equal(2, session.TakeClipsHeard().Count(clip => clip == "skid"));
+
+            // The parked car's impact sound needs a hit of 15, above its minimum increment of 2.
+            session.Scene.ParkedCar.ReceivedExternalForceDamage(10);
+            session.RunFrame();
+            Assert.DoesNotContain(session.TakeClipsHeard(), clip => clip.StartsWith("impact"));
+            session.Scene.ParkedCar.ReceivedExternalForceDamage(15);
+            session.RunFrame();
+            Assert.Contains(session.TakeClipsHeard(), clip => clip.StartsWith("impact"));
         }
 
         [Fact]
@@ -442,6 +453,8 @@ namespace Tests
 
             session.Scene.ParkedCar.ReceivedExternalForceDamage(70);
             Assert.Equal(1, statistics.VehiclesExploded);
+            crashed.VehicleDamage.ReceivedExternalForceDamage(100);
+            Assert.Equal(2, statistics.VehiclesExploded);
         }
 
         [Fact]
@@ -450,13 +463,12 @@ namespace Tests
             Session session = World.StartQuietRound();
             session.Wait(1);
             List<GameLaneController> lanes = session.Scene.PlayerRoad.LaneControllers;
-            session.Scene.PlayerRoad.ForceRandomLaneToSpawnVehicle("truck");
             var before = new HashSet<VehicleMiniGame>(session.Cars(true));
-            foreach (GameLaneController lane in lanes)
-            {
-                lane.SpawnVehicle("compact", 1.5f);
-            }
-            Assert.Equal(new[] { "compact", "compact", "truck" }, session.Cars(true).Where(v => !before.Contains(v)).Select(v => v.VehicleId).OrderBy(id => id));
+            session.Scene.PlayerRoad.ForceRandomLaneToSpawnVehicle("truck");
+            Func<GameLaneController, VehicleMiniGame> firstNew = lane => session.Lane(lane.LaneId).FirstOrDefault(v => !before.Contains(v));
+            Assert.True(session.WaitUntil(() => lanes.All(lane => firstNew(lane) != null), 10));
+            // The lanes' own timed spawns draw at random, apart from the forced lane's next one.
+            Assert.Contains("truck", lanes.Select(lane => firstNew(lane).VehicleId));
 
             session.Gameplay.RoadManager.DisablePlayerRoad();
             before = new HashSet<VehicleMiniGame>(session.Cars(true));

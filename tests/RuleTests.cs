@@ -57,12 +57,12 @@ namespace Tests
             var cached = session.Vehicles.GroupBy(v => v.VehicleId).ToDictionary(g => g.Key, g => g.Count());
             Assert.Equal(new Dictionary<string, int> { { "compact", 100 }, { "van", 50 }, { "truck", 50 } }, cached);
 
-            // Weights 2, 1, 1 give the ranges 0-2, 3-4 and 5-6, and a draw below 6 never reaches 6.
+            // Weights 2, 1, 1 give the ranges 0-1, 2 and 3, and the draw covers 3.
             var drawn = Enumerable.Range(0, 600).Select(i => session.Gameplay.VehiclePoolManager.GetRandomVehicle().VehicleId)
                 .GroupBy(id => id).ToDictionary(g => g.Key, g => g.Count());
             Assert.InRange(drawn["compact"], 255, 345);
-            Assert.InRange(drawn["van"], 160, 240);
-            Assert.InRange(drawn["truck"], 70, 130);
+            Assert.InRange(drawn["van"], 110, 190);
+            Assert.InRange(drawn["truck"], 110, 190);
         }
 
         [Fact]

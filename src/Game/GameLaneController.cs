@@ -101,20 +101,19 @@ namespace Game {
 			spawnTimer.ManuallySetFirstSpawnTime( Mathf.Infinity );
 		}
 
-        public override void SpawnVehicle(string vehicleId, float minDistanceBetweenVehicles)
+        public override void SpawnVehicle(float minDistanceBetweenVehicles)
         {
-            // A forced ID applies to one spawn only and replaces the requested ID.
+            // A forced ID applies to one spawn only and replaces the random pick.
             if (forceVehicleSpawn)
             {    
                 forceVehicleSpawn = false;
 
-                // Calls this same override with the flag already cleared, so it goes to the base
-                // path without looping.
+                // Spawns the forced ID through the base's ID form.
                 SpawnVehicle(forceVehicleSpawnVehicleId, minDistanceBetweenVehicles);
             }
             else
             {
-                base.SpawnVehicle(vehicleId, minDistanceBetweenVehicles);
+                base.SpawnVehicle(minDistanceBetweenVehicles);
             }                           
         }
 

@@ -31,8 +31,7 @@ namespace Game
         protected virtual void Explode()
         {
             hasExploded = true;
-            // Uses transform.position, not ExplosionPosition.
-            notifier.Trigger(new NotificationExplosion(explosionId, transform.position, false, true, transform));
+            notifier.Trigger(new NotificationExplosion(explosionId, ExplosionPosition, false, true, transform));
 
             ChangeAppearanceToExploded();
         }

@@ -132,13 +132,13 @@ namespace Game
                 damageThresholdParticles.Add(category, null);
             }
 
-            minDamageIncrement = initialMinDamageIncrement;
+            minSoundDamage = initialMinSoundDamage;
         }
 
         protected override void Explode()
         {
             base.Explode();
-            Trigger(new NotificationMiniGameVehicleExploded(this));
+            notifier.Trigger(new NotificationMiniGameVehicleExploded(this));
 
             DisableDamageThresholdParticles();
         }
@@ -190,8 +190,8 @@ namespace Game
             }
 
 
-            // Burn ticks smaller than minDamageIncrement play no impact sound.
-            if (damage >= minDamageIncrement)
+            // Hits smaller than minSoundDamage, burn ticks among them, play no impact sound.
+            if (damage >= minSoundDamage)
                 notifier.Trigger(new NotificationPlayMiniGameSceneSound(MiniGameSceneSoundEnums.MiniGameSceneSoundType.VehicleImpact, gameObject, 0.0f));
         }
 

@@ -170,8 +170,8 @@ namespace Game
         }
 
         /// <summary>
-        /// Builds back-to-back ranges. With weights 3 and 2, the first id covers 0..3 and the
-        /// second 4..6, so each range spans weight + 1 values and ends overlap-free.
+        /// Builds back-to-back ranges. With weights 3 and 2, the first id covers 0..2 and the
+        /// second 3..4, so each range spans its weight's values and ends overlap-free.
         /// </summary>
         private void EstablishVehicleSpawnProbabilities()
         {
@@ -182,7 +182,7 @@ namespace Game
             foreach (string vehicleId in availableVehiclesWithWeighting.Keys)
             {
                 int lowerProbabilityRange = lastUpperProbabilityRange + 1;
-                int upperProbabilityRange = lowerProbabilityRange + availableVehiclesWithWeighting[vehicleId];
+                int upperProbabilityRange = lowerProbabilityRange + availableVehiclesWithWeighting[vehicleId] - 1;
 
                 vehicleSpawnProbabilities.Add(new VehicleSpawnProbabilityRange(vehicleId, lowerProbabilityRange, upperProbabilityRange));
 
@@ -247,11 +247,11 @@ namespace Game
         {
             try
             {
-                // Range's integer max is exclusive, so the last value of the last range is never
-                // drawn. An empty list throws and falls back to the catch.
+                // Range's integer max is exclusive, so it is one past the last range's last value.
+                // An empty list throws and falls back to the catch.
                 int upperProbabilityRange = vehicleSpawnProbabilities[vehicleSpawnProbabilities.Count - 1].upperProbabilityRange;
 
-                int randomProbabilityRange = UnityEngine.Random.Range(0, upperProbabilityRange);
+                int randomProbabilityRange = UnityEngine.Random.Range(0, upperProbabilityRange + 1);
 
                 foreach (VehicleSpawnProbabilityRange vehicleSpawnProbabilityRange in vehicleSpawnProbabilities)
                 {

@@ -201,17 +201,7 @@ namespace UnityEngine
             extentsValue = size * 0.5f;
         }
 
-        public Vector3 center
-        {
-            get => centerValue;
-            set => centerValue = value;
-        }
-
-        public Vector3 size
-        {
-            get => extentsValue * 2f;
-            set => extentsValue = value * 0.5f;
-        }
+        public Vector3 size => extentsValue * 2f;
 
         public Vector3 extents => extentsValue;
         public Vector3 min => centerValue - extentsValue;
@@ -263,7 +253,6 @@ namespace UnityEngine
     {
         public int value { get; set; }
 
-        public static implicit operator int(LayerMask mask) => mask.value;
         public static implicit operator LayerMask(int value) => new LayerMask { value = value };
     }
 

@@ -134,11 +134,9 @@ namespace UnityEngine
     public class SphereCollider : Collider
     {
         [field: SerializeField]
-        public Vector3 center { get; set; }
-        [field: SerializeField]
         public float radius { get; set; } = 0.5f;
 
-        public override Bounds bounds => new Bounds(transform.position + transform.rotation * center, Vector3.one * (radius * 2f));
+        public override Bounds bounds => new Bounds(transform.position, Vector3.one * (radius * 2f));
     }
 
     // What one side learns about the other side of a contact.

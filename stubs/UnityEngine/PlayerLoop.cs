@@ -26,7 +26,7 @@ namespace UnityEngine
         // Game time in double precision: the fixed step's time during fixed steps, else the frame's.
         internal static double Clock { get; private set; }
 
-        // Fixed steps (physics, then FixedUpdate), Start, Update, particles and audio, coroutines,
+        // Fixed steps (FixedUpdate, then physics and its contact messages), Start, Update, particles and audio, coroutines,
         // pending destroys, then the pointer's down/up edges are cleared.
         public static void RunFrame(float deltaTime)
         {
@@ -40,7 +40,6 @@ namespace UnityEngine
                 accumulator -= step;
                 fixedClock += step;
                 SetTime(fixedClock, step);
-                Physics.Step(step);
                 foreach (MonoBehaviour behaviour in behaviours.ToArray())
                 {
                     if (behaviour.hasStarted && behaviour.IsLive)
@@ -48,6 +47,7 @@ namespace UnityEngine
                         Send(behaviour, "FixedUpdate");
                     }
                 }
+                Physics.Step(step);
             }
 
             frameClock += deltaTime;

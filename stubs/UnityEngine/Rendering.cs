@@ -24,7 +24,6 @@ namespace UnityEngine
         [field: SerializeField]
         public bool emissionEnabled { get; set; } = true;
 
-        public bool isPlaying => playing;
         public EmissionModule emission => new EmissionModule(this);
 
         public void Play(bool withChildren = true)
@@ -107,7 +106,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         [field: SerializeField]
-        public float fieldOfView { get; set; } = 60f;
+        public float fieldOfView { get; } = 60f;
 
         // The first enabled camera on a live object tagged "MainCamera".
         public static Camera main
@@ -146,7 +145,7 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 1080;
-        public static int height { get; set; } = 1920;
+        public static int width { get; } = 1080;
+        public static int height { get; } = 1920;
     }
 }
