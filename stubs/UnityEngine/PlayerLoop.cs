@@ -26,8 +26,9 @@ namespace UnityEngine
         // Game time in double precision: the fixed step's time during fixed steps, else the frame's.
         internal static double Clock { get; private set; }
 
-        // Fixed steps (FixedUpdate, then physics and its contact messages), Start, Update, particles and audio, coroutines,
-        // pending destroys, then the pointer's down/up edges are cleared.
+        // Fixed steps (FixedUpdate, then physics and its contact messages), Start, Update,
+        // particles and audio, coroutines, pending destroys, then the pointer's down/up edges are
+        // cleared.
         public static void RunFrame(float deltaTime)
         {
             Time.frameCount++;
