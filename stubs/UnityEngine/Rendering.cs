@@ -105,7 +105,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        [field: SerializeField]
         public float fieldOfView { get; } = 60f;
 
         // The first enabled camera on a live object tagged "MainCamera".
