@@ -123,7 +123,8 @@ public abstract class VehicleDrive
         {
             CurrentSpeed = 0;
 
-            // HasStopped is never cleared here, so this event fires once per instance.
+            // HasStopped is cleared when the vehicle pulls away from standstill or is reset, so
+            // this event fires once per stop.
             if (!HasStopped)
             {
                 HasStopped = true;
@@ -168,6 +169,7 @@ public abstract class VehicleDrive
     {
         DriveModeEnabled = false;
         CurrentSpeed = 0;
+        HasStopped = false;
         UpdateVehicleTransform();
     }
 
@@ -200,6 +202,7 @@ public abstract class VehicleDrive
         {
             hasStartedToAccelerateFromStopped = true;  
             constantAccelerationDetected = false;
+            HasStopped = false;
         }
 
         driveState = DriveState.accelerating;

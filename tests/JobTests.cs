@@ -39,6 +39,10 @@ namespace Tests
         public void Traffic_queues_at_the_red_light_behind_the_car_ahead_and_leaves_on_green()
         {
             Session session = World.StartQuietRound();
+            // A car first measured away from the origin is as long as its model.
+            VehicleMiniGame measured = (VehicleMiniGame)session.Gameplay.VehiclePoolManager.GetVehicle("compact");
+            measured.transform.position = new Vector3(40, 0, 40);
+            Assert.Equal(4f, measured.VehicleModel.LocalBounds.size.z, 3);
             session.Wait(14);
 
             var fronts = new List<VehicleMiniGame>();
@@ -59,6 +63,25 @@ namespace Tests
             session.Wait(1);
             Assert.All(fronts, front => Assert.True(front.Drive.CurrentSpeed > 0));
             Assert.True(session.WaitUntil(() => fronts.All(front => !front.IsVehicleActive), 15));
+
+            // A car that stopped for an obstacle it saw ahead forgets it on its next drive: it
+            // stops at the red light, its stop event raised again, and leaves on green.
+            session.Scene.PlayerRoad.EnableSpawnVehicles(false);
+            Assert.True(session.WaitUntil(() => session.Cars(true).Count == 0, 15));
+            VehicleMiniGame van = session.StallVanInJunction();
+            VehicleMiniGame car = fronts[1];
+            int stops = 0;
+            car.Drive.HasStoppedEvent += () => stops++;
+            car.RaycastForObstacles();
+            session.Scene.PlayerRoad.LaneControllers[1].SpawnVehicle(car, 1.5f);
+            Assert.True(session.WaitUntil(() => stops == 1, 10));
+            Assert.True(car.DriveMiniGame.VehicleFrontPosition > StopLine);
+            van.ResetVehicle();
+            session.Tap();
+            session.Scene.PlayerRoad.LaneControllers[1].SpawnVehicle(car, 1.5f);
+            Assert.True(session.WaitUntil(() => stops == 2, 10));
+            session.Tap();
+            Assert.True(session.WaitUntil(() => car.DriveMiniGame.HasPassedJunction, 10));
         }
 
         [Fact]
@@ -127,6 +150,18 @@ namespace Tests
             Assert.True(session.WaitUntil(() => session.Scene.BonusText.text == "= 11", 3));
             session.RunFrame();
             Assert.True(session.Scene.BonusPulse.localScale.x > 1f);
+
+            // Icons that hold for longer than a second still fly in, and a bonus with no free
+            // icon counts at once.
+            session.Scene.PlayerRoad.EnableSpawnVehicles(false);
+            Assert.True(session.WaitUntil(() => session.Cars(true).Count == 0 && !session.Scene.BonusIcons.Any(icon => icon.IsActive), 15));
+            int shown = int.Parse(session.Scene.BonusText.text.Substring(2));
+            foreach (CollectedBonusUiElement icon in session.Scene.BonusIcons)
+                icon.Set("scaleCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1.5f, 1)));
+            for (int i = 0; i <= session.Scene.BonusIcons.Length; i++)
+                session.Trigger(new NotificationBonusIncremented(shown + 1 + i, 0));
+            Assert.Equal("= " + (shown + 1), session.Scene.BonusText.text);
+            Assert.True(session.WaitUntil(() => session.Scene.BonusText.text == "= " + (shown + 6), 4));
         }
 
         [Fact]
@@ -324,6 +359,10 @@ namespace Tests
             Assert.True(session.Continue());
             Assert.Equal(0f, parked.CurrentDamage);
             Assert.Equal(new Vector3(9, 0, -9), parked.transform.position);
+
+            var explosionInfo = new ExplosionManager.ExplosionInfo();
+            explosionInfo.AddRigidbody(parked.GetComponent<Rigidbody>());
+            Assert.Single(explosionInfo.AffectedRigidbodies);
         }
 
         [Fact]

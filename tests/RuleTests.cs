@@ -63,6 +63,12 @@ namespace Tests
             Assert.InRange(drawn["compact"], 255, 345);
             Assert.InRange(drawn["van"], 110, 190);
             Assert.InRange(drawn["truck"], 110, 190);
+
+            // With every truck on the road, the draws give the other ids' free cars.
+            foreach (VehicleMiniGame truck in session.Vehicles.Where(v => v.VehicleId == "truck"))
+                truck.ActivateVehicle(true);
+            Assert.All(Enumerable.Range(0, 100).Select(i => session.Gameplay.VehiclePoolManager.GetRandomVehicle()),
+                vehicle => Assert.NotEqual("truck", vehicle.VehicleId));
         }
 
         [Fact]

@@ -36,7 +36,7 @@ namespace Game
         private void NotificationBonusIncrementedListener(NotificationBonusIncremented notification)
         {
             // Takes the highest-index inactive element. If every element is busy, the bonus gets
-            // no icon.
+            // no icon and reaches the HUD at once.
             for (int i = bonusElements.Length - 1; i > -1;  i--)
             {
                 if (!bonusElements[i].IsActive)
@@ -46,9 +46,11 @@ namespace Game
                     var positionOnScreen = Camera.main.WorldToScreenPoint(lanePassMarkers[notification.LaneId].position);
                     bonusElements[i].Enable(positionOnScreen);
                     
-                    break;
+                    return;
                 }
             }
+
+            OnBonusElementReachedListener();
         }
     }
 }

@@ -80,8 +80,8 @@ namespace Game
             }
             else
             {
-                // The clamp makes later UpdateScale calls evaluate the curve at time 1.
-                scaleTimer = 1f;
+                // The clamp makes later UpdateScale calls evaluate the curve at its last key.
+                scaleTimer = ScaleAnimationTime;
                 // Progress rises by movementSpeed per second. A speed of 2 arrives in 0.5 seconds.
                 movementTimer += Time.deltaTime * movementSpeed;
                 transform.localPosition = Vector3.Lerp(startMovementPosition, Vector3.zero, movementTimer);

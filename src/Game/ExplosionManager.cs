@@ -166,13 +166,12 @@ namespace Game
         }
 
         /// <summary>
-        /// AffectedRigidbodies is never assigned here, so AddRigidbody needs the list to be set up
-        /// first.
+        /// Collects the bodies an explosion affected, starting from an empty list.
         /// </summary>
         public class ExplosionInfo
         {
             public List<Rigidbody> AffectedRigidbodies
-            { get; private set; }
+            { get; private set; } = new List<Rigidbody>();
 
             public void AddRigidbody(Rigidbody addRigidbody)
             {

@@ -48,7 +48,9 @@ namespace Game
         
         public override void EstablishReferences(GameObject[] sceneRootGameObjects)
         {
-            // Cleared before each scan, so repeated setup does not duplicate roads.
+            // Cleared before each scan, so repeated setup does not duplicate roads. The old roads
+            // lose the lane-full listener; InitialiseComponents gives it to the new ones.
+            ListenToLaneFullEvents(false);
             roadControllers = new List<RoadControllerGame>();
             
             base.EstablishReferences(sceneRootGameObjects);

@@ -232,6 +232,7 @@ namespace Game
 			base.ResetDrive();
 			rigidbody.velocity = Vector3.zero;
 			TotalStationaryTime = 0;
+			raycastResultedInStop = false;
 		}
 
 		#endregion

@@ -254,7 +254,7 @@ namespace Game
             Quaternion originalRotation = transform.rotation;
             transform.forward = Vector3.forward;
 
-            localBounds = new Bounds();
+            localBounds = colliders.Length > 0 ? colliders[0].bounds : new Bounds();
             foreach (Collider collider in colliders)
             {
                 Bounds colliderBounds = collider.bounds;

@@ -191,19 +191,18 @@ namespace Game
         }
 
         /// <summary>
-        /// The id is picked once and then retried up to 50 times. Nothing changes between tries, so
-        /// a fully busy id usually gives null.
+        /// An id is drawn afresh on each of up to 50 tries, so a fully busy id gives way to ids
+        /// with free vehicles.
         /// </summary>
         public virtual Vehicle GetRandomVehicle()
         {
-            string vehicleId = GetRandomWeightedVehicleId();
             Vehicle vehicle = null;
 
             int maxTries = 50;
             int tries = 0;
             while (vehicle == null)
             {
-                vehicle = GetVehicle(vehicleId);
+                vehicle = GetVehicle(GetRandomWeightedVehicleId());
                 tries++;
                 if (tries >= maxTries)
                 {
